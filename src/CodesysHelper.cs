@@ -581,6 +581,8 @@ namespace CodesysHook
 
         internal static void PreBuildLanguageModel(ILanguageModelProvider languageModelProvider)
         {
+            languageModelProviders ??= new List<ILanguageModelProvider>();
+            languageModelProviders.Add(languageModelProvider);
             // We don't want to subscribe multiple times when initiating the BufferedContext
             if (subscribedToLanguageModel) { return; }
             // This eventhandler will be called when the languagemodel is built.
@@ -750,8 +752,7 @@ namespace CodesysHook
 
         private static void RemoveLanguageModelProvider(ILanguageModelProvider languageModelProvider)
         {
-            // The provider list is only ever set to null in this class, so this guard returns
-            // every time and BeforeCompile stays subscribed.
+            // Nothing to remove while no provider is registered.
             if (languageModelProviders == null) { return; }
             languageModelProviders.Remove(languageModelProvider);
             // The list is nulled and the compile hook is removed only after the last provider is
@@ -760,6 +761,7 @@ namespace CodesysHook
             {
                 languageModelProviders = null;
                 SystemInstances.LanguageModelMgr.BeforeCompile -= PreCompileEventHandler;
+                subscribedToLanguageModel = false;
             }
         }
 
