@@ -1,5 +1,7 @@
 using System;
-using CodesysHook;
+using System.Collections.Generic;
+using _3S.CoDeSys.Core;
+using _3S.CoDeSys.Core.Objects;
 using HostStandIn;
 using Xunit;
 
@@ -25,6 +27,46 @@ namespace CodesysHook.Tests
             Host.FinishLazyLibraryLoad(project.Handle);
             Assert.True(hook.HasProjectFinishedLoading());
             Assert.Same(project, hook.GetProjectFromMetaObject(hook.GetObjectToRead(unitGuid)));
+        }
+
+        [Fact]
+        public void ClosingHandlersRunInOrderUntilOneCancels()
+        {
+            var project = Host.OpenProject();
+            var calls = new List<string>();
+            EventHandler<ProjectClosingEventArgs> first = (sender, e) => calls.Add("first " + (e.ProjectHandle == project.Handle));
+            EventHandler<ProjectClosingEventArgs> cancel = (sender, e) => e.Exception = new CancelledByUserException();
+            EventHandler<ProjectClosingEventArgs> last = (sender, e) => calls.Add("last");
+            hook.SubscribeToProjectClosing(first);
+            hook.SubscribeToProjectClosing(cancel);
+            hook.SubscribeToProjectClosing(last);
+            try
+            {
+                project.Close();
+                Assert.True(hook.ProjectActive);
+                hook.UnsubscribeToProjectClosingEvent(cancel);
+                project.Close();
+                Assert.False(hook.ProjectActive);
+            }
+            finally
+            {
+                hook.UnsubscribeToProjectClosingEvent(first);
+                hook.UnsubscribeToProjectClosingEvent(cancel);
+                hook.UnsubscribeToProjectClosingEvent(last);
+            }
+
+            Assert.Equal(new[] { "first True", "first True", "last" }, calls);
+        }
+
+        [Fact]
+        public void CloseAllProjectsClosesEveryProject()
+        {
+            Host.OpenProject();
+            Host.OpenProject();
+
+            hook.CloseAllProjects();
+
+            Assert.False(hook.ProjectActive);
         }
     }
 }
