@@ -152,16 +152,16 @@ namespace _3S.CoDeSys.Core.LanguageModel
                 return;
             }
 
-            var radix = literal[..hash];
-            if (radix != "2" && radix != "8" && radix != "16" || digits.Length == 0) { throw new FormatException(); }
+            var radix = literal[..hash] switch { "2" => 2, "8" => 8, "16" => 16, _ => throw new FormatException() };
+            if (digits.Length == 0) { throw new FormatException(); }
 
             long number = 0;
             foreach (var digit in digits)
             {
                 var digitValue = "0123456789ABCDEF".IndexOf(char.ToUpperInvariant(digit));
-                if (digitValue < 0 || digitValue >= int.Parse(radix)) { throw new FormatException(); }
+                if (digitValue < 0 || digitValue >= radix) { throw new FormatException(); }
 
-                number = checked(number * int.Parse(radix) + digitValue);
+                number = checked(number * radix + digitValue);
             }
 
             value = number;
@@ -201,8 +201,10 @@ namespace _3S.CoDeSys.Core.LanguageModel
 
         public void RemoveLanguageModelOfObject(int projectHandle, Guid objectGuid)
         {
-            var entry = Host.ObjectMgr.Find(projectHandle, objectGuid);
-            ActiveModels.RemoveAll(model => model == entry?.Payload);
+            if (Host.ObjectMgr.Find(projectHandle, objectGuid)?.Payload is ILanguageModelProvider2 model)
+            {
+                ActiveModels.Remove(model);
+            }
         }
 
         /// <summary>
