@@ -92,8 +92,7 @@ namespace CodesysHook
                 }
 
                 // Scans every object of the primary project, keeps the stubs whose type is a
-                // device object, and picks the one whose online device is connected.
-                // SingleOrDefault throws if two devices are connected at once and returns null if
+                // device object, and picks the first whose online device is connected, or null if
                 // none are.
                 var onlineDevice = SystemInstances.ObjectMgr.GetAllObjects(
                         PrimaryProjectHandle)
@@ -101,7 +100,7 @@ namespace CodesysHook
                         SystemInstances.ObjectMgr.GetMetaObjectStub(PrimaryProjectHandle, guid))
                     .Where(meta =>
                         typeof(IDeviceObject).IsAssignableFrom(
-                            meta.ObjectType)).SingleOrDefault(metaObjectStub =>
+                            meta.ObjectType)).FirstOrDefault(metaObjectStub =>
                         SystemInstances.OnlineMgr.GetOnlineDevice(metaObjectStub.ObjectGuid)
                             .IsConnected);
 

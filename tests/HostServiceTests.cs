@@ -26,7 +26,7 @@ namespace CodesysHook.Tests
         public void OnlineDeviceAndLoginEventsFollowTheConnection()
         {
             var project = Host.OpenProject();
-            Host.AddObject(project.Handle, "First", new DeviceObject());
+            var first = Host.AddObject(project.Handle, "First", new DeviceObject());
             var second = Host.AddObject(project.Handle, "Second", new DeviceObject());
             var events = new List<string>();
             AfterDeviceLoginEventHandler login = (sender, e) => events.Add("in " + (e.ObjectGuid == second));
@@ -41,6 +41,9 @@ namespace CodesysHook.Tests
             Assert.Null(hook.OnlineDeviceStub);
             hook.RemoveLoginAndLogoutEvents(login, logout);
             Host.LogIn(second);
+            Host.LogIn(first);
+            Assert.Equal(first, hook.OnlineDeviceStub.ObjectGuid);
+            Host.LogOut(first);
             Host.LogOut(second);
 
             Assert.Equal(new[] { "in True", "out True" }, events);
