@@ -10,7 +10,6 @@ using _3S.CoDeSys.InputAssistant;
 using _3S.CoDeSys.LibManObject;
 using _3S.CoDeSys.NavigatorControl;
 using _3S.CoDeSys.VisualElem;
-using Types = System.Type;
 
 namespace CodesysHook
 {
@@ -225,7 +224,7 @@ namespace CodesysHook
             return CodesysHelper.GetAllObjects(projectHandle);
         }
 
-        public Types GetObjectTypeFromProject(int projectHandle, Guid identifier)
+        public Type GetObjectTypeFromProject(int projectHandle, Guid identifier)
         {
             return CodesysHelper.GetObjectTypeFromProject(projectHandle,identifier);
         }

@@ -1,7 +1,6 @@
 using System;
 using _3S.CoDeSys.Core.Objects;
 using _3S.CoDeSys.Core.LanguageModel;
-using Types = System.Type;
 using _3S.CoDeSys.Core;
 using _3S.CoDeSys.NavigatorControl;
 using _3S.CoDeSys.Core.Views;
@@ -144,7 +143,7 @@ namespace CodesysHook
         /// <summary>
         /// This method allows you to determine the type of an object in a specified project given its guid.
         /// </summary>
-        Types GetObjectTypeFromProject(int projectHandle, Guid identifier);
+        Type GetObjectTypeFromProject(int projectHandle, Guid identifier);
 
 
         /// <summary>
