@@ -147,10 +147,10 @@ namespace CodesysHook
 
             // Same selection rule as the devices view: the first navigator with at least one node,
             // or null.
-            var naviagtorControl =
+            var navigatorControl =
                 views.OfType<INavigatorControl>().FirstOrDefault(view => view.AllSVNodes.Length > 0);
 
-            return naviagtorControl;
+            return navigatorControl;
         }
         internal static IMetaObject GetObjectToRead(Guid identifier)
         {
@@ -667,28 +667,28 @@ namespace CodesysHook
         internal static int[] GetProjectHandleOfObject(string objectName)
         {
             var openProjects = SystemInstances.Engine.Projects.Projects;
-            var fileToProjectHandleList = new List<int>();
+            var projectHandleList = new List<int>();
 
             try
             {
                 // Returns the handle of every open project holding an object with exactly this
                 // name (case-sensitive), so the array can hold several handles. A project handle
                 // failure empties the whole result.
-                fileToProjectHandleList.AddRange(openProjects
+                projectHandleList.AddRange(openProjects
                     .Select(project => new
                     {
                         project,
                         guidList = SystemInstances.ObjectMgr.GetAllObjects(project.Handle)
                     })
-                    .Where(@t => @t.guidList.Any(guid =>
-                        GetMetaObjectStubFromProject(@t.project.Handle, guid).Name == objectName)).Select(e => e.project.Handle));
+                    .Where(projectObjects => projectObjects.guidList.Any(guid =>
+                        GetMetaObjectStubFromProject(projectObjects.project.Handle, guid).Name == objectName)).Select(projectObjects => projectObjects.project.Handle));
             }
             catch (InvalidProjectHandleException)
             {
-                fileToProjectHandleList.Clear();
+                projectHandleList.Clear();
             }
 
-            return fileToProjectHandleList.ToArray();
+            return projectHandleList.ToArray();
         }
 
         /// <summary>
