@@ -94,7 +94,7 @@ namespace CodesysHook
                 // Scans every object of the primary project, keeps the stubs whose type is a
                 // device object, and picks the first whose online device is connected, or null if
                 // none are.
-                var onlineDevice = SystemInstances.ObjectMgr.GetAllObjects(
+                return SystemInstances.ObjectMgr.GetAllObjects(
                         PrimaryProjectHandle)
                     .Select(guid =>
                         SystemInstances.ObjectMgr.GetMetaObjectStub(PrimaryProjectHandle, guid))
@@ -103,8 +103,6 @@ namespace CodesysHook
                             meta.ObjectType)).FirstOrDefault(metaObjectStub =>
                         SystemInstances.OnlineMgr.GetOnlineDevice(metaObjectStub.ObjectGuid)
                             .IsConnected);
-
-                return onlineDevice;
             }
         }
 
@@ -124,11 +122,9 @@ namespace CodesysHook
 
             // Several views can share this type GUID. The first one that actually holds nodes is
             // taken, so an empty instance is skipped and null comes back if all are empty.
-            var navigatorControl = views.OfType<INavigatorControl>().FirstOrDefault(view =>
+            return views.OfType<INavigatorControl>().FirstOrDefault(view =>
                 view
                     .AllSVNodes.Length > 0);
-
-            return navigatorControl;
         }
 
         /// <summary>
@@ -147,10 +143,7 @@ namespace CodesysHook
 
             // Same selection rule as the devices view: the first navigator with at least one node,
             // or null.
-            var navigatorControl =
-                views.OfType<INavigatorControl>().FirstOrDefault(view => view.AllSVNodes.Length > 0);
-
-            return navigatorControl;
+            return views.OfType<INavigatorControl>().FirstOrDefault(view => view.AllSVNodes.Length > 0);
         }
         internal static IMetaObject GetObjectToRead(Guid identifier)
         {
@@ -162,9 +155,7 @@ namespace CodesysHook
 
             if (project == null) { return null; }
 
-            var metaObject = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, identifier);
-
-            return metaObject;
+            return SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, identifier);
         }
 
         internal static Type GetObjectTypeFromProject(int projectHandle, Guid identifier)
@@ -208,8 +199,7 @@ namespace CodesysHook
                 // With no project, or on a null reference, the result is a one-element array
                 // holding Guid.Empty, not an empty array, so callers see one entry.
                 if (!PrimaryProjectExists) return new[] { Guid.Empty };
-                var guids = SystemInstances.ObjectMgr.GetAllObjects(PrimaryProjectHandle);
-                return guids;
+                return SystemInstances.ObjectMgr.GetAllObjects(PrimaryProjectHandle);
             }
             catch (NullReferenceException)
             {
@@ -372,12 +362,10 @@ namespace CodesysHook
 
         internal static bool HasProjectFinishedLoading()
         {
-            var noProjects = !PrimaryProjectExists;
-            if (noProjects) { return false; }
+            if (!PrimaryProjectExists) { return false; }
 
-            int percent;
             var isLoadProjectFinished =
-                SystemInstances.ObjectMgr.IsLoadProjectFinished(PrimaryProjectHandle, out percent);
+                SystemInstances.ObjectMgr.IsLoadProjectFinished(PrimaryProjectHandle, out var percent);
             // Both conditions must hold: the manager reports the load finished and the out percent
             // is exactly 0. A finished load reporting any other percent counts as not loaded.
             return isLoadProjectFinished && percent == 0;
@@ -654,8 +642,7 @@ namespace CodesysHook
         {
             try
             {
-                var guids = SystemInstances.ObjectMgr.GetAllObjects(projectHandle);
-                return guids;
+                return SystemInstances.ObjectMgr.GetAllObjects(projectHandle);
             }
             catch (NullReferenceException)
             {
